@@ -44,9 +44,7 @@ namespace EveryoneLovesAWinner
 
             foreach (var clan in Clan.All)
             {
-                // A town whose owner clan has no kingdom gives a null kingdom, so every other clan
-                // with no kingdom counts as the same realm here.
-                if (clan.Kingdom != ownerClan.Kingdom) continue;
+                if (clan.Kingdom == null || clan.Kingdom != ownerClan.Kingdom) continue;
                 if (clan.Leader == null) continue;
                 // The owner clan was rolled for already, and mercenary clans are left out even
                 // when they serve the same kingdom.

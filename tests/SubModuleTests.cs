@@ -56,6 +56,18 @@ public class SubModuleTests
         Assert.EndsWith("\nOwner, Ally,", message.TrimEnd());
     }
 
+    [Fact]
+    public void WinInTheTownOfAClanWithoutAKingdomLeavesOtherClansWithoutOne()
+    {
+        var owner = NewClan("Owner", null);
+        var other = NewClan("Other", null);
+
+        var message = Win(Hero.MainHero.CharacterObject, owner);
+
+        Assert.Equal(new[] { 1, 0 }, Array.ConvertAll(new[] { owner.Leader, other.Leader }, Relation));
+        Assert.EndsWith("\nOwner,", message.TrimEnd());
+    }
+
     private static CampaignGameStarter Start(GameType gameType)
     {
         var starter = new CampaignGameStarter();
