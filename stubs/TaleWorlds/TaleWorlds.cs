@@ -100,7 +100,7 @@ namespace TaleWorlds.CampaignSystem
         internal CharacterObject(Hero hero) => HeroObject = hero;
         public Hero HeroObject { get; }
         public bool IsHero => HeroObject != null;
-        public bool IsPlayerCharacter => IsHero && HeroObject == Hero.MainHero;
+        public bool IsPlayerCharacter => IsHero && HeroObject.IsHumanPlayerCharacter;
     }
 
     public class Hero
