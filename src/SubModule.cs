@@ -133,26 +133,26 @@ namespace EveryoneLovesAWinner
             {
                 var fileLinesList = File.ReadAllLines(ConfigFilePath).ToList();
 
-                var role = GetElementFromList(fileLinesList, "OwningClanChance");
-                if (role != "")
+                var value = GetElementFromList(fileLinesList, "OwningClanChance");
+                if (value != "")
                 {
-                    var chance = Convert.ToInt32(role);
+                    var chance = Convert.ToInt32(value);
                     // Values outside 0..100 are dropped, so the default stays.
                     if (chance >= 0 && chance <= 100) OwningClanChance = chance;
                     
                 }
                 
-                role = GetElementFromList(fileLinesList, "KindomClanChance");
-                if (role != "")
+                value = GetElementFromList(fileLinesList, "KindomClanChance");
+                if (value != "")
                 {
-                    var chance = Convert.ToInt32(role);
+                    var chance = Convert.ToInt32(value);
                     if (chance >= 0 && chance <= 100) KindomClanChance = chance;
                 }
                 
-                role = GetElementFromList(fileLinesList, "ShouldReport");
-                if (role != "")
+                value = GetElementFromList(fileLinesList, "ShouldReport");
+                if (value != "")
                 {
-                    var report = Convert.ToBoolean(role);
+                    var report = Convert.ToBoolean(value);
                     ShouldReport = report;
                 }
 
@@ -167,15 +167,15 @@ namespace EveryoneLovesAWinner
         {
             if (elementname == "") return "";
 
-            foreach (var actString in stringlist)
+            foreach (var line in stringlist)
             {
-                if (!actString.Contains("=")) continue;
-                var currentname = actString.Split('=').First().Trim();
+                if (!line.Contains("=")) continue;
+                var currentname = line.Split('=').First().Trim();
                 
                 if (currentname == elementname)
                 {
                     // With more than one "=", the value is the text after the last one.
-                    return actString.Split('=').Last().Trim();
+                    return line.Split('=').Last().Trim();
                 }
             }
 
