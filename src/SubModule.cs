@@ -58,13 +58,11 @@ namespace EveryoneLovesAWinner
                 }
             }
 
-            var effect = 1;
-
             // The notables come from the game's current settlement, not from the town passed in,
             // and each one gains the same fixed relation point with no roll.
             foreach (var hero in Settlement.CurrentSettlement.Notables)
             {
-                JustAddRelation(Hero.MainHero, hero, effect);
+                JustAddRelation(Hero.MainHero, hero, 1);
             }
 
             if (SubModule.ShouldReport)
@@ -80,9 +78,7 @@ namespace EveryoneLovesAWinner
         {
             // Next(100) gives 0..99, so a chance of 0 never passes, 100 always passes, and 50
             // passes on 50 of the 100 values.
-            var num = rnd.Next(100);
-
-            if (num < chance) return true;
+            if (rnd.Next(100) < chance) return true;
 
             return false;
         }
@@ -152,8 +148,7 @@ namespace EveryoneLovesAWinner
                 value = GetElementFromList(fileLinesList, "ShouldReport");
                 if (value != "")
                 {
-                    var report = Convert.ToBoolean(value);
-                    ShouldReport = report;
+                    ShouldReport = Convert.ToBoolean(value);
                 }
 
             }
