@@ -58,11 +58,13 @@ namespace EveryoneLovesAWinner
                 }
             }
 
+            var effect = 1;
+
             // The notables come from the game's current settlement, not from the town passed in,
             // and each one gains the same fixed relation point with no roll.
             foreach (var hero in Settlement.CurrentSettlement.Notables)
             {
-                JustAddRelation(Hero.MainHero, hero, 1);
+                JustAddRelation(Hero.MainHero, hero, effect);
             }
 
             if (SubModule.ShouldReport)
@@ -78,7 +80,9 @@ namespace EveryoneLovesAWinner
         {
             // Next(100) gives 0..99, so a chance of 0 never passes, 100 always passes, and 50
             // passes on 50 of the 100 values.
-            if (rnd.Next(100) < chance) return true;
+            var num = rnd.Next(100);
+
+            if (num < chance) return true;
 
             return false;
         }
@@ -148,7 +152,8 @@ namespace EveryoneLovesAWinner
                 value = GetElementFromList(fileLinesList, "ShouldReport");
                 if (value != "")
                 {
-                    ShouldReport = Convert.ToBoolean(value);
+                    var report = Convert.ToBoolean(value);
+                    ShouldReport = report;
                 }
 
             }
