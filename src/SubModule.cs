@@ -167,15 +167,15 @@ namespace EveryoneLovesAWinner
         {
             if (elementname == "") return "";
 
-            foreach (var line in stringlist)
+            foreach (var actString in stringlist)
             {
-                if (!line.Contains("=")) continue;
-                var currentname = line.Split('=').First().Trim();
+                if (!actString.Contains("=")) continue;
+                var currentname = actString.Split('=').First().Trim();
                 
                 if (currentname == elementname)
                 {
                     // With more than one "=", the value is the text after the last one.
-                    return line.Split('=').Last().Trim();
+                    return actString.Split('=').Last().Trim();
                 }
             }
 
